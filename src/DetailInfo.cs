@@ -1,6 +1,5 @@
 namespace DetailGridView
 {
-    using Microsoft.Windows.Controls;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -13,11 +12,11 @@ namespace DetailGridView
     using System.Windows.Media;
     using GarreDor.Common;
     using DataGridCell = System.Windows.Controls.DataGridCell;
-    using DataGridColumn = Microsoft.Windows.Controls.DataGridColumn;
-    using DataGridLength = Microsoft.Windows.Controls.DataGridLength;
-    using DataGridLengthUnitType = Microsoft.Windows.Controls.DataGridLengthUnitType;
-    using DataGridRow = Microsoft.Windows.Controls.DataGridRow;
-    using DataGridRowEventArgs = Microsoft.Windows.Controls.DataGridRowEventArgs;
+    using DataGridColumn = System.Windows.Controls.DataGridColumn;
+    using DataGridLength = System.Windows.Controls.DataGridLength;
+    using DataGridLengthUnitType = System.Windows.Controls.DataGridLengthUnitType;
+    using DataGridRow = System.Windows.Controls.DataGridRow;
+    using DataGridRowEventArgs = System.Windows.Controls.DataGridRowEventArgs;
 
     public partial class DetailInfo : UserControl, INotifyPropertyChanged
     {
@@ -269,8 +268,8 @@ namespace DetailGridView
                                         z.Width = new DataGridLength(1.0, DataGridLengthUnitType.Auto);
                                     }
                                     // A zero width hides the column, and so does column_isvisible
-                                    // "0".
-                                    if ((double.Parse(rowArray[0]["rd_column_width"].ToString()) == 0.0) || (rowArray[0]["column_isvisible"].ToString() == "0"))
+                                    // "0". A blank width, sized Auto above, does not.
+                                    if ((z.Width.IsAbsolute && (z.Width.Value == 0.0)) || (rowArray[0]["column_isvisible"].ToString() == "0"))
                                     {
                                         z.Visibility = Visibility.Hidden;
                                     }

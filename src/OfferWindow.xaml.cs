@@ -7,6 +7,7 @@ using System.Windows.Input;
 using GarreDor.Common;
 using System.Data;
 using System.Windows.Threading;
+using KeyValuePair = GarreDor.Common.KeyValuePair;
 
 namespace DetailGridView
 {

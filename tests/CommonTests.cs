@@ -35,12 +35,14 @@ namespace GarreDor.Common.Tests
             return new DatabaseUtil().ExecuteDataSetProcedure(procedureName, Parameters(namesAndValues), false).Tables[0];
         }
 
-        private static object Scalar(string sql)
+        private static object Scalar(string sql, object value = null)
         {
             using (NpgsqlConnection connection = new NpgsqlConnection(GlobalVariables.ConnectionString))
             {
                 connection.Open();
-                return new NpgsqlCommand(sql, connection).ExecuteScalar();
+                NpgsqlCommand command = new NpgsqlCommand(sql, connection);
+                command.Parameters.AddWithValue("value", value ?? DBNull.Value);
+                return command.ExecuteScalar();
             }
         }
 
@@ -70,7 +72,7 @@ namespace GarreDor.Common.Tests
                 int tranYear = insertOpening == "1" ? 2031 : 2030;
                 bool? allowSales = false;
                 new DatabaseUtil().ExecuteNonQueryProcedure("dbo.SaveProdRate", Parameters("@batchid", 2, "@mrp", 16.00m, "@Srate", 13.25m, "@Prate", 11.00m, "@allowsales", allowSales, "@godownid", "1", "@PTR", 12.50m, "@PTS", 12.00m, "@SalDisc", 1.50m, "@blockedQty", 5m, "@tranyear", tranYear, "@companycode", 1, "@SystemName", "TEST", "@Userid", 7, "@InsertOPening", insertOpening));
-                Assert.Equal(insertOpening == "1" ? 1L : 0L, Scalar("SELECT count(*) FROM dbo.OpeningStock WHERE Op_BatchId = 2 AND Op_TranYear = " + tranYear));
+                Assert.Equal(insertOpening == "1" ? 1L : 0L, Scalar("SELECT count(*) FROM dbo.OpeningStock WHERE Op_BatchId = 2 AND Op_TranYear = @value", tranYear));
             }
 
             DataRow batch = Rows("getBatchDtl", "@batchid", 2).Rows[0];
@@ -102,7 +104,7 @@ namespace GarreDor.Common.Tests
             audit.Rows.Add(dr);
             new DatabaseUtil().ExecuteNonQueryProcedure("dbo.UpdateMastersauditDtl", null, Parameters("@TranDt", audit, "@companyid", 1));
 
-            Assert.Equal("1|False|True|7|B001", Scalar("SELECT CompanyID || '|' || OldValue || '|' || NewValue || '|' || UserID || '|' || RefNewValue FROM dbo.MastersAudit WHERE Variables = '" + variable + "'"));
+            Assert.Equal("1|False|True|7|B001", Scalar("SELECT CompanyID || '|' || OldValue || '|' || NewValue || '|' || UserID || '|' || RefNewValue FROM dbo.MastersAudit WHERE Variables = @value", variable));
         }
 
         [Fact]

@@ -247,7 +247,7 @@ namespace DetailGridView
                                 DataRow[] rowArray = this.ColumnProp.Select(" rd_field_name='" + (z.SortMemberPath ?? "").Replace("'", "''") + "'");
                                 if ((rowArray != null) && (rowArray.Length > 0))
                                 {
-                                    if ((rowArray[0]["rd_column_link"] != null) && !rowArray[0]["rd_column_link"].Equals(""))
+                                    if ((rowArray[0]["rd_column_link"] != DBNull.Value) && !rowArray[0]["rd_column_link"].Equals(""))
                                     {
                                         this.Paramcolumn = rowArray[0]["rd_column_paramcolumn"].ToString();
                                         this.Paramlink = rowArray[0]["rd_column_link"].ToString();
@@ -257,10 +257,10 @@ namespace DetailGridView
                                     {
                                         z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
                                     }
-                                    if ((rowArray[0]["rd_column_width"] != null) && !rowArray[0]["rd_column_width"].Equals(""))
+                                    if ((rowArray[0]["rd_column_width"] != DBNull.Value) && !rowArray[0]["rd_column_width"].Equals(""))
                                     {
-                                        // The width is taken as pixels. Blank widths fall back to
-                                        // Auto sizing.
+                                        // The width is taken as pixels. Blank and null widths fall
+                                        // back to Auto sizing.
                                         z.Width = new DataGridLength(double.Parse(rowArray[0]["rd_column_width"].ToString()));
                                     }
                                     else
@@ -299,10 +299,12 @@ namespace DetailGridView
                                 if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("right"))
                                 {
                                     style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right));
+                                    z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
                                 }
                                 else if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("center"))
                                 {
                                     style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center));
+                                    z.CellStyle = (Style) base.TryFindResource("CenterAlignStyle");
                                 }
                             }
                             if (((this.ColumnWidth != null) && !this.ColumnWidth.Equals("")) && (strArray4.Length > z.DisplayIndex))

@@ -337,9 +337,8 @@ namespace DetailGridView
                     InsertopeningStock = true;
                     return true;
                 }
-                // This comparison calls ToString on SelectedValue, so it needs a godown to be
-                // selected.
-                if (cbogodown.SelectedValue.ToString() != dsbatch.Tables[0].Rows[0]["Bat_Godownid"].ToString())
+                // With no godown selected, "1" is compared, as the save sends it.
+                if ((cbogodown.SelectedValue ?? "1").ToString() != dsbatch.Tables[0].Rows[0]["Bat_Godownid"].ToString())
                 {
                     InsertopeningStock = true;
                     return true;

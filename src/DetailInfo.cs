@@ -4,19 +4,12 @@ namespace DetailGridView
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
-    using System.Resources;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Input;
     using System.Windows.Media;
     using GarreDor.Common;
-    using DataGridCell = System.Windows.Controls.DataGridCell;
-    using DataGridColumn = System.Windows.Controls.DataGridColumn;
-    using DataGridLength = System.Windows.Controls.DataGridLength;
-    using DataGridLengthUnitType = System.Windows.Controls.DataGridLengthUnitType;
-    using DataGridRow = System.Windows.Controls.DataGridRow;
-    using DataGridRowEventArgs = System.Windows.Controls.DataGridRowEventArgs;
 
     public partial class DetailInfo : UserControl, INotifyPropertyChanged
     {
@@ -265,7 +258,7 @@ namespace DetailGridView
                                     }
                                     else
                                     {
-                                        z.Width = new DataGridLength(1.0, DataGridLengthUnitType.Auto);
+                                        z.Width = DataGridLength.Auto;
                                     }
                                     // A zero width hides the column, and so does column_isvisible
                                     // "0". A blank width, sized Auto above, does not.
@@ -317,7 +310,7 @@ namespace DetailGridView
                             }
                             else
                             {
-                                z.Width = new DataGridLength(1.0, DataGridLengthUnitType.Auto);
+                                z.Width = DataGridLength.Auto;
                             }
                             // The header text is a resource key. When no localized text is found,
                             // the raw column name is kept.

@@ -232,47 +232,43 @@ namespace DetailGridView
                         this.grd.CanUserSortColumns = true;
                         string[] strArray = this.ColumnAlignment.Split(new char[] { ',' });
                         string[] strArray2 = this.ColumnWidth.Split(new char[] { ',' });
-                        using (IEnumerator<DataGridColumn> enumerator2 = this.grd.Columns.GetEnumerator())
+                        foreach (DataGridColumn z in this.grd.Columns)
                         {
-                            while (enumerator2.MoveNext())
+                            DataRow[] rowArray = this.ColumnProp.Select(" rd_field_name='" + (z.SortMemberPath ?? "").Replace("'", "''") + "'");
+                            if ((rowArray != null) && (rowArray.Length > 0))
                             {
-                                DataGridColumn z = enumerator2.Current;
-                                DataRow[] rowArray = this.ColumnProp.Select(" rd_field_name='" + (z.SortMemberPath ?? "").Replace("'", "''") + "'");
-                                if ((rowArray != null) && (rowArray.Length > 0))
+                                if ((rowArray[0]["rd_column_link"] != DBNull.Value) && !rowArray[0]["rd_column_link"].Equals(""))
                                 {
-                                    if ((rowArray[0]["rd_column_link"] != DBNull.Value) && !rowArray[0]["rd_column_link"].Equals(""))
-                                    {
-                                        this.Paramcolumn = rowArray[0]["rd_column_paramcolumn"].ToString();
-                                        this.Paramlink = rowArray[0]["rd_column_link"].ToString();
-                                        this.Paramnames = rowArray[0]["rd_column_paramnames"].ToString();
-                                    }
-                                    if (((rowArray[0]["rd_column_align"] != null) && !rowArray[0]["rd_column_align"].Equals("")) && rowArray[0]["rd_column_align"].Equals("right"))
-                                    {
-                                        z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
-                                    }
-                                    if ((rowArray[0]["rd_column_width"] != DBNull.Value) && !rowArray[0]["rd_column_width"].Equals(""))
-                                    {
-                                        // The width is taken as pixels. Blank and null widths fall
-                                        // back to Auto sizing.
-                                        z.Width = new DataGridLength(double.Parse(rowArray[0]["rd_column_width"].ToString()));
-                                    }
-                                    else
-                                    {
-                                        z.Width = DataGridLength.Auto;
-                                    }
-                                    // A zero width hides the column, and so does column_isvisible
-                                    // "0". A blank width, sized Auto above, does not.
-                                    if ((z.Width.IsAbsolute && (z.Width.Value == 0.0)) || (rowArray[0]["column_isvisible"].ToString() == "0"))
-                                    {
-                                        z.Visibility = Visibility.Hidden;
-                                    }
-                                    z.Header = rowArray[0]["rd_column_caption"].ToString();
+                                    this.Paramcolumn = rowArray[0]["rd_column_paramcolumn"].ToString();
+                                    this.Paramlink = rowArray[0]["rd_column_link"].ToString();
+                                    this.Paramnames = rowArray[0]["rd_column_paramnames"].ToString();
                                 }
+                                if (((rowArray[0]["rd_column_align"] != null) && !rowArray[0]["rd_column_align"].Equals("")) && rowArray[0]["rd_column_align"].Equals("right"))
+                                {
+                                    z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
+                                }
+                                if ((rowArray[0]["rd_column_width"] != DBNull.Value) && !rowArray[0]["rd_column_width"].Equals(""))
+                                {
+                                    // The width is taken as pixels. Blank and null widths fall
+                                    // back to Auto sizing.
+                                    z.Width = new DataGridLength(double.Parse(rowArray[0]["rd_column_width"].ToString()));
+                                }
+                                else
+                                {
+                                    z.Width = DataGridLength.Auto;
+                                }
+                                // A zero width hides the column, and so does column_isvisible
+                                // "0". A blank width, sized Auto above, does not.
+                                if ((z.Width.IsAbsolute && (z.Width.Value == 0.0)) || (rowArray[0]["column_isvisible"].ToString() == "0"))
+                                {
+                                    z.Visibility = Visibility.Hidden;
+                                }
+                                z.Header = rowArray[0]["rd_column_caption"].ToString();
                             }
-                            // Returns so the positional ColumnAlignment/ColumnWidth settings below
-                            // are not applied on top of the ColumnProp settings.
-                            return;
                         }
+                        // Returns so the positional ColumnAlignment/ColumnWidth settings below
+                        // are not applied on top of the ColumnProp settings.
+                        return;
                     }
                     this.grd.ColumnHeaderStyle = (Style) base.TryFindResource("tk_ColumnHeaderStyle");
                     this.grd.ColumnHeaderHeight = 35.0;
@@ -282,46 +278,42 @@ namespace DetailGridView
                     string[] strArray3 = this.ColumnAlignment.Split(new char[] { ',' });
                     string[] strArray4 = this.ColumnWidth.Split(new char[] { ',' });
                     int num2 = 0;
-                    using (IEnumerator<DataGridColumn> enumerator3 = this.grd.Columns.GetEnumerator())
+                    foreach (DataGridColumn z in this.grd.Columns)
                     {
-                        while (enumerator3.MoveNext())
+                        if ((this.ColumnAlignment != null) && !this.ColumnAlignment.Equals(""))
                         {
-                            DataGridColumn z = enumerator3.Current;
-                            if ((this.ColumnAlignment != null) && !this.ColumnAlignment.Equals(""))
+                            if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("right"))
                             {
-                                if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("right"))
-                                {
-                                    style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right));
-                                    z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
-                                }
-                                else if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("center"))
-                                {
-                                    style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center));
-                                    z.CellStyle = (Style) base.TryFindResource("CenterAlignStyle");
-                                }
+                                style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right));
+                                z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
                             }
-                            if (((this.ColumnWidth != null) && !this.ColumnWidth.Equals("")) && (strArray4.Length > z.DisplayIndex))
+                            else if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("center"))
                             {
-                                // Widths of zero or less leave the generated width in place.
-                                if (double.Parse(strArray4[num2].ToString()) > 0.0)
-                                {
-                                    z.Width = new DataGridLength(double.Parse(strArray4[num2].ToString()));
-                                }
+                                style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center));
+                                z.CellStyle = (Style) base.TryFindResource("CenterAlignStyle");
                             }
-                            else
-                            {
-                                z.Width = DataGridLength.Auto;
-                            }
-                            // The header text is a resource key. When no localized text is found,
-                            // the raw column name is kept.
-                            string str2 = GlobalVariables.Provider.GetString(z.Header.ToString());
-                            if (string.IsNullOrEmpty(str2) || string.IsNullOrWhiteSpace(str2))
-                            {
-                                str2 = z.Header.ToString();
-                            }
-                            z.Header = str2;
-                            num2++;
                         }
+                        if (((this.ColumnWidth != null) && !this.ColumnWidth.Equals("")) && (strArray4.Length > z.DisplayIndex))
+                        {
+                            // Widths of zero or less leave the generated width in place.
+                            if (double.Parse(strArray4[num2].ToString()) > 0.0)
+                            {
+                                z.Width = new DataGridLength(double.Parse(strArray4[num2].ToString()));
+                            }
+                        }
+                        else
+                        {
+                            z.Width = DataGridLength.Auto;
+                        }
+                        // The header text is a resource key. When no localized text is found,
+                        // the raw column name is kept.
+                        string str2 = GlobalVariables.Provider.GetString(z.Header.ToString());
+                        if (string.IsNullOrEmpty(str2) || string.IsNullOrWhiteSpace(str2))
+                        {
+                            str2 = z.Header.ToString();
+                        }
+                        z.Header = str2;
+                        num2++;
                     }
                 }
                 else

@@ -215,7 +215,7 @@ namespace DetailGridView
             try
             {
                 Style style = new Style(typeof(DataGridCell));
-                string str = "left";
+                string valueAlignment = "left";
                 style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Left));
                 if (this.IsReport)
                 {
@@ -230,40 +230,40 @@ namespace DetailGridView
                         this.grd.ColumnHeaderStyle = (Style) base.TryFindResource("tk_ColumnHeaderStyle");
                         this.grd.ColumnHeaderHeight = 25.0;
                         this.grd.CanUserSortColumns = true;
-                        string[] strArray = this.ColumnAlignment.Split(new char[] { ',' });
-                        string[] strArray2 = this.ColumnWidth.Split(new char[] { ',' });
-                        foreach (DataGridColumn z in this.grd.Columns)
+                        string[] alignments = this.ColumnAlignment.Split(new char[] { ',' });
+                        string[] widths = this.ColumnWidth.Split(new char[] { ',' });
+                        foreach (DataGridColumn column in this.grd.Columns)
                         {
-                            DataRow[] rowArray = this.ColumnProp.Select(" rd_field_name='" + (z.SortMemberPath ?? "").Replace("'", "''") + "'");
-                            if ((rowArray != null) && (rowArray.Length > 0))
+                            DataRow[] propRows = this.ColumnProp.Select(" rd_field_name='" + (column.SortMemberPath ?? "").Replace("'", "''") + "'");
+                            if ((propRows != null) && (propRows.Length > 0))
                             {
-                                if ((rowArray[0]["rd_column_link"] != DBNull.Value) && !rowArray[0]["rd_column_link"].Equals(""))
+                                if ((propRows[0]["rd_column_link"] != DBNull.Value) && !propRows[0]["rd_column_link"].Equals(""))
                                 {
-                                    this.Paramcolumn = rowArray[0]["rd_column_paramcolumn"].ToString();
-                                    this.Paramlink = rowArray[0]["rd_column_link"].ToString();
-                                    this.Paramnames = rowArray[0]["rd_column_paramnames"].ToString();
+                                    this.Paramcolumn = propRows[0]["rd_column_paramcolumn"].ToString();
+                                    this.Paramlink = propRows[0]["rd_column_link"].ToString();
+                                    this.Paramnames = propRows[0]["rd_column_paramnames"].ToString();
                                 }
-                                if (((rowArray[0]["rd_column_align"] != null) && !rowArray[0]["rd_column_align"].Equals("")) && rowArray[0]["rd_column_align"].Equals("right"))
+                                if (((propRows[0]["rd_column_align"] != null) && !propRows[0]["rd_column_align"].Equals("")) && propRows[0]["rd_column_align"].Equals("right"))
                                 {
-                                    z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
+                                    column.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
                                 }
-                                if ((rowArray[0]["rd_column_width"] != DBNull.Value) && !rowArray[0]["rd_column_width"].Equals(""))
+                                if ((propRows[0]["rd_column_width"] != DBNull.Value) && !propRows[0]["rd_column_width"].Equals(""))
                                 {
                                     // The width is taken as pixels. Blank and null widths fall
                                     // back to Auto sizing.
-                                    z.Width = new DataGridLength(double.Parse(rowArray[0]["rd_column_width"].ToString()));
+                                    column.Width = new DataGridLength(double.Parse(propRows[0]["rd_column_width"].ToString()));
                                 }
                                 else
                                 {
-                                    z.Width = DataGridLength.Auto;
+                                    column.Width = DataGridLength.Auto;
                                 }
                                 // A zero width hides the column, and so does column_isvisible
                                 // "0". A blank width, sized Auto above, does not.
-                                if ((z.Width.IsAbsolute && (z.Width.Value == 0.0)) || (rowArray[0]["column_isvisible"].ToString() == "0"))
+                                if ((column.Width.IsAbsolute && (column.Width.Value == 0.0)) || (propRows[0]["column_isvisible"].ToString() == "0"))
                                 {
-                                    z.Visibility = Visibility.Hidden;
+                                    column.Visibility = Visibility.Hidden;
                                 }
-                                z.Header = rowArray[0]["rd_column_caption"].ToString();
+                                column.Header = propRows[0]["rd_column_caption"].ToString();
                             }
                         }
                         // Returns so the positional ColumnAlignment/ColumnWidth settings below
@@ -275,45 +275,45 @@ namespace DetailGridView
                     this.grd.CanUserSortColumns = true;
                     this.grd.CanUserReorderColumns = true;
                     this.grd.CanUserResizeRows = true;
-                    string[] strArray3 = this.ColumnAlignment.Split(new char[] { ',' });
-                    string[] strArray4 = this.ColumnWidth.Split(new char[] { ',' });
-                    int num2 = 0;
-                    foreach (DataGridColumn z in this.grd.Columns)
+                    string[] positionAlignments = this.ColumnAlignment.Split(new char[] { ',' });
+                    string[] positionWidths = this.ColumnWidth.Split(new char[] { ',' });
+                    int position = 0;
+                    foreach (DataGridColumn column in this.grd.Columns)
                     {
                         if ((this.ColumnAlignment != null) && !this.ColumnAlignment.Equals(""))
                         {
-                            if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("right"))
+                            if (((positionAlignments.Length > column.DisplayIndex) && (positionAlignments[position] != null)) && positionAlignments[position].Equals("right"))
                             {
                                 style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right));
-                                z.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
+                                column.CellStyle = (Style) base.TryFindResource("RightAlignStyle");
                             }
-                            else if (((strArray3.Length > z.DisplayIndex) && (strArray3[num2] != null)) && strArray3[num2].Equals("center"))
+                            else if (((positionAlignments.Length > column.DisplayIndex) && (positionAlignments[position] != null)) && positionAlignments[position].Equals("center"))
                             {
                                 style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center));
-                                z.CellStyle = (Style) base.TryFindResource("CenterAlignStyle");
+                                column.CellStyle = (Style) base.TryFindResource("CenterAlignStyle");
                             }
                         }
-                        if (((this.ColumnWidth != null) && !this.ColumnWidth.Equals("")) && (strArray4.Length > z.DisplayIndex))
+                        if (((this.ColumnWidth != null) && !this.ColumnWidth.Equals("")) && (positionWidths.Length > column.DisplayIndex))
                         {
                             // Widths of zero or less leave the generated width in place.
-                            if (double.Parse(strArray4[num2].ToString()) > 0.0)
+                            if (double.Parse(positionWidths[position]) > 0.0)
                             {
-                                z.Width = new DataGridLength(double.Parse(strArray4[num2].ToString()));
+                                column.Width = new DataGridLength(double.Parse(positionWidths[position]));
                             }
                         }
                         else
                         {
-                            z.Width = DataGridLength.Auto;
+                            column.Width = DataGridLength.Auto;
                         }
                         // The header text is a resource key. When no localized text is found,
                         // the raw column name is kept.
-                        string str2 = GlobalVariables.Provider.GetString(z.Header.ToString());
-                        if (string.IsNullOrEmpty(str2) || string.IsNullOrWhiteSpace(str2))
+                        string header = GlobalVariables.Provider.GetString(column.Header.ToString());
+                        if (string.IsNullOrEmpty(header) || string.IsNullOrWhiteSpace(header))
                         {
-                            str2 = z.Header.ToString();
+                            header = column.Header.ToString();
                         }
-                        z.Header = str2;
-                        num2++;
+                        column.Header = header;
+                        position++;
                     }
                 }
                 else
@@ -326,38 +326,39 @@ namespace DetailGridView
                     this.grd.CanUserSortColumns = false;
                     this.grd.CanUserReorderColumns = false;
                     this.grd.CanUserResizeRows = false;
-                    string[] strArray5 = this.ColumnAlignment.Split(new char[] { ',' });
-                    string[] strArray6 = this.ColumnWidth.Split(new char[] { ',' });
-                    int num = 0;
+                    string[] alignments = this.ColumnAlignment.Split(new char[] { ',' });
+                    string[] widths = this.ColumnWidth.Split(new char[] { ',' });
+                    int pairPosition = 0;
                     foreach (DataGridColumn column in this.grd.Columns)
                     {
                         if ((this.ColumnAlignment != null) && !this.ColumnAlignment.Equals(""))
                         {
-                            if ((strArray5[num] != null) && strArray5[num].Equals("right"))
+                            if ((alignments[pairPosition] != null) && alignments[pairPosition].Equals("right"))
                             {
                                 style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Right));
-                                str = "right";
+                                valueAlignment = "right";
                             }
-                            else if ((strArray5[num] != null) && strArray5[num].Equals("center"))
+                            else if ((alignments[pairPosition] != null) && alignments[pairPosition].Equals("center"))
                             {
                                 style.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center));
                             }
                         }
                         if ((this.ColumnWidth != null) && !this.ColumnWidth.Equals(""))
                         {
-                            column.Width = new DataGridLength(double.Parse(strArray6[num].ToString()));
+                            column.Width = new DataGridLength(double.Parse(widths[pairPosition]));
                         }
-                        // num alternates 0,1 for each label/value column pair. ColumnAlignment and
-                        // ColumnWidth therefore need exactly two entries, for label then value,
-                        // and these are reused for every pair, e.g. "left,right" and "120,200".
-                        num++;
+                        // pairPosition alternates 0,1 for each label/value column pair.
+                        // ColumnAlignment and ColumnWidth therefore need exactly two entries, for
+                        // label then value, and these are reused for every pair, e.g. "left,right"
+                        // and "120,200".
+                        pairPosition++;
                         Style cellStyle;
-                        if (num >= 2)
+                        if (pairPosition >= 2)
                         {
-                            num = 0;
-                            // str is never reset to "left", so once a value entry is "right",
-                            // every later value column gets RightAlignStyle.
-                            if (str == "right")
+                            pairPosition = 0;
+                            // valueAlignment is never reset to "left", so once a value entry is
+                            // "right", every later value column gets RightAlignStyle.
+                            if (valueAlignment == "right")
                             {
                                 cellStyle = (Style) base.TryFindResource("RightAlignStyle");
                             }

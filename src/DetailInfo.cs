@@ -387,32 +387,31 @@ namespace DetailGridView
 
         private Binding GetBindingWithFormat(object columnName, string formatter)
         {
-            Binding binding2 = new Binding(columnName.ToString());
-            string str = formatter;
-            if (str == null)
+            Binding binding = new Binding(columnName.ToString());
+            if (formatter == null)
             {
-                return binding2;
+                return binding;
             }
             // "monthyear" and "date" get converters. "numeric" uses the application's decimal
             // format. Null or any other value gives a plain binding.
-            if (!(str == "monthyear"))
+            if (!(formatter == "monthyear"))
             {
-                if (str == "date")
+                if (formatter == "date")
                 {
                     return new Binding(columnName.ToString()) { Converter = new DateFormat() };
                 }
-                if (str != "numeric")
+                if (formatter != "numeric")
                 {
-                    return binding2;
+                    return binding;
                 }
             }
             else
             {
                 return new Binding(columnName.ToString()) { Converter = new MonthYearFormat() };
             }
-            Binding binding3 = new Binding(columnName.ToString());
-            binding3.StringFormat = GlobalVariables.DecimalFormat;
-            return binding3;
+            Binding numericBinding = new Binding(columnName.ToString());
+            numericBinding.StringFormat = GlobalVariables.DecimalFormat;
+            return numericBinding;
         }
 
         private void loadDetailData(DataTable data)
@@ -438,9 +437,9 @@ namespace DetailGridView
                     // NoOfLines 10 this gives ceil(2.3) = 3 pairs, so 6 columns; row j shows
                     // source columns j, j+10 and j+20. If NoOfLines is 0, the decimal division
                     // throws and the catch below logs it.
-                    decimal num2 = (decimal) data.Columns.Count / noOfLines;
-                    num2 = Math.Ceiling(num2);
-                    for (int i = 0; i < (num2 * 2M); i++)
+                    decimal pairCount = (decimal) data.Columns.Count / noOfLines;
+                    pairCount = Math.Ceiling(pairCount);
+                    for (int i = 0; i < (pairCount * 2M); i++)
                     {
                         // An empty name makes DataTable assign its default names (Column1,
                         // Column2, …), so adding the same blank name repeatedly does not collide.
@@ -450,23 +449,23 @@ namespace DetailGridView
                     {
                         // Walks the source columns with a stride of noOfLines, filling the table
                         // column by column. Slots past the last source column stay DBNull.
-                        int num4 = j;
+                        int sourceIndex = j;
                         DataRow row = table.NewRow();
-                        for (int k = 0; k < (num2 * 2M); k += 2)
+                        for (int k = 0; k < (pairCount * 2M); k += 2)
                         {
-                            if (data.Columns.Count > num4)
+                            if (data.Columns.Count > sourceIndex)
                             {
-                                string str = GlobalVariables.Provider.GetString(data.Columns[num4].ColumnName);
-                                if (string.IsNullOrEmpty(str) || string.IsNullOrWhiteSpace(str))
+                                string label = GlobalVariables.Provider.GetString(data.Columns[sourceIndex].ColumnName);
+                                if (string.IsNullOrEmpty(label) || string.IsNullOrWhiteSpace(label))
                                 {
-                                    str = data.Columns[num4].ColumnName;
+                                    label = data.Columns[sourceIndex].ColumnName;
                                 }
-                                row.SetField<string>(k, str);
+                                row.SetField<string>(k, label);
                                 // Only the first source row is shown. Any further rows in data are
                                 // ignored.
-                                row.SetField<string>(k + 1, data.Rows[0][data.Columns[num4].ColumnName].ToString());
+                                row.SetField<string>(k + 1, data.Rows[0][data.Columns[sourceIndex].ColumnName].ToString());
                             }
-                            num4 += noOfLines;
+                            sourceIndex += noOfLines;
                         }
                         table.Rows.Add(row);
                     }

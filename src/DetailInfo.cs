@@ -506,8 +506,7 @@ namespace DetailGridView
         {
             try
             {
-                DataGridRow row = e.Row;
-                DataRowView item = row.Item as DataRowView;
+                DataRowView item = e.Row.Item as DataRowView;
                 // RowError "Total" marks summary rows. The same marker blocks link opening on
                 // double-click.
                 if (item.Row.RowError == "Total")
@@ -558,36 +557,33 @@ namespace DetailGridView
                         }
                         // The current row must carry Bat_ProdCode and Bat_BatchId as integers.
                         // Otherwise int.Parse throws, and nothing here catches it.
-                        int porductCode = int.Parse(currentItem["Bat_ProdCode"].ToString());
+                        int productCode = int.Parse(currentItem["Bat_ProdCode"].ToString());
                         string productName = currentItem["Prod_Name"].ToString();
                         int batchId = int.Parse(currentItem["Bat_BatchId"].ToString());
                         string batchNumber = currentItem["Batch No"].ToString();
                         CommonUtil.ConvertToInt(currentItem["Current Stock"].ToString());
                         CommonUtil.ConvertToInt(currentItem["Free Stock"].ToString());
                         SaveData data = new SaveData(1);
-                        OfferData data2 = new OfferData();
-                        OfferWindow window = new OfferWindow(GlobalVariables.companyCode, porductCode, productName, batchId, batchNumber);
+                        OfferWindow window = new OfferWindow(GlobalVariables.companyCode, productCode, productName, batchId, batchNumber);
                         window.ShowDialog();
-                        data2 = new OfferData();
-                        data2 = window.data;
-                        window = null;
+                        OfferData offer = window.data;
                         // A null result from the dialog means nothing is saved.
-                        if (data2 == null)
+                        if (offer == null)
                         {
                             return;
                         }
-                        data.SaveOffer(data2);
+                        data.SaveOffer(offer);
                     }
                 }
-                else if ((this.Paramlink != "") && !string.IsNullOrEmpty(this.Paramlink))
+                else if (!string.IsNullOrEmpty(this.Paramlink))
                 {
-                    DataRowView view2 = this.grd.CurrentItem as DataRowView;
-                    if (view2 != null)
+                    DataRowView currentItem = this.grd.CurrentItem as DataRowView;
+                    if (currentItem != null)
                     {
                         try
                         {
                             // Summary rows never open a linked report.
-                            if (view2.Row.RowError.ToString() == "Total")
+                            if (currentItem.Row.RowError == "Total")
                             {
                                 return;
                             }
@@ -602,12 +598,12 @@ namespace DetailGridView
                             // Paramnames must have at least as many comma-separated entries as
                             // Paramcolumn.
                             this.ObjLink = new List<KeyValues>();
-                            string[] strArray = this.Paramcolumn.Split(new char[] { ',' });
-                            string[] strArray2 = this.Paramnames.Split(new char[] { ',' });
+                            string[] paramColumns = this.Paramcolumn.Split(new char[] { ',' });
+                            string[] paramNames = this.Paramnames.Split(new char[] { ',' });
                             this.ObjLink.Add(new KeyValues(this.Paramlink, "Link"));
-                            for (int i = 0; i < strArray.Length; i++)
+                            for (int i = 0; i < paramColumns.Length; i++)
                             {
-                                this.ObjLink.Add(new KeyValues(view2[strArray[i]].ToString(), strArray2[i].ToString()));
+                                this.ObjLink.Add(new KeyValues(currentItem[paramColumns[i]].ToString(), paramNames[i]));
                             }
                             // Subscribers receive the parameter list as sender, with null event
                             // args.
@@ -638,7 +634,7 @@ namespace DetailGridView
                         currentItem = this.grd.CurrentItem as DataRowView;
                         if (currentItem != null)
                         {
-                            int porductCode = int.Parse(currentItem["Bat_ProdCode"].ToString());
+                            int productCode = int.Parse(currentItem["Bat_ProdCode"].ToString());
                             string productName = currentItem["Prod_Name"].ToString();
                             int batchId = int.Parse(currentItem["Bat_BatchId"].ToString());
                             currentItem["Batch No"].ToString();
@@ -647,8 +643,8 @@ namespace DetailGridView
                             int stock = CommonUtil.ConvertToInt(currentItem["Current Stock"].ToString()) + CommonUtil.ConvertToInt(currentItem["Free Stock"].ToString());
                             if (stock > 0)
                             {
-                                PurserialCode code = new PurserialCode(batchId, stock, porductCode, productName);
-                                code.ShowDialog();
+                                PurserialCode serialWindow = new PurserialCode(batchId, stock, productCode, productName);
+                                serialWindow.ShowDialog();
                             }
                         }
                     }

@@ -231,8 +231,7 @@ namespace DetailGridView
             // finds.
             if (_AuditDetail.Count > 0)
             {
-                DataTable dtkeyValue = new DataTable();
-                dtkeyValue = DataClass.CreateMasterAuditTable();
+                DataTable dtkeyValue = DataClass.CreateMasterAuditTable();
                 foreach (KeyValuePair kp in _AuditDetail)
                 {
                     DataRow dr = dtkeyValue.NewRow();

@@ -230,6 +230,8 @@ namespace DetailGridView
                         this.grd.ColumnHeaderStyle = (Style) base.TryFindResource("tk_ColumnHeaderStyle");
                         this.grd.ColumnHeaderHeight = 25.0;
                         this.grd.CanUserSortColumns = true;
+                        // Not read in this branch, but a null ColumnAlignment or ColumnWidth still
+                        // throws here, which stops the ColumnProp styling.
                         string[] alignments = this.ColumnAlignment.Split(new char[] { ',' });
                         string[] widths = this.ColumnWidth.Split(new char[] { ',' });
                         foreach (DataGridColumn column in this.grd.Columns)
